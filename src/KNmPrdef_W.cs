@@ -106,11 +106,11 @@ namespace KNmPrdefBD
                 var n = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (n == null) ? DBNull.Value : n;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have applied the delta already, so it is not sent again.
                 InicializaServer();
-                var l=com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return(l==null)?DBNull.Value:l;
+                throw (new COMException(ex.GetType().FullName + Message));
             }
             catch (Exception ex)
             {
@@ -552,15 +552,11 @@ namespace KNmPrdefBD
 
                 return tmp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have run the statement already, so it is not run again.
                 InicializaServer();
-                object[] p = (object[])pDataIN;
-                Object[] r;
-                var tmp = com.EjecutarSQL(p, out r, out pStError);
-                pDataOUT = r;
-
-                return tmp;
+                throw (new COMException(ex.GetType().FullName + "  " + Message));
             }
             catch (Exception eg)
             {
@@ -578,15 +574,26 @@ namespace KNmPrdefBD
         {
             if (com != null)
             {
-                // Close on a faulted channel throws, so a faulted channel is aborted instead.
-                // Dispose leaves com set, so a later call uses the closed channel.
+                // Close on a faulted channel throws, so a faulted channel, or one whose Close fails,
+                // is aborted instead. Dispose leaves com set, so a later call uses the closed channel.
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
                     ((IClientChannel)com).Abort();
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
         }

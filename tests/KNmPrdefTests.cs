@@ -44,6 +44,35 @@ public class KNmPrdefTests : IDisposable
         host = AppServerWCF.Abrir(port);
     }
 
+    // A server that writes its console line slowly, so it answers after the client's time-out.
+    class Lento : StringWriter
+    {
+        public override void WriteLine(string value)
+        {
+            Thread.Sleep(1000);
+            base.WriteLine(value);
+        }
+    }
+
+    // Runs a call that times out on the client and returns what the server ran, once it is done.
+    string Tarde(Action llamada)
+    {
+        ((IContextChannel)typeof(KNmPrdef).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(k)).OperationTimeout = TimeSpan.FromMilliseconds(200);
+        var consola = Console.Out;
+        var lento = new Lento();
+        Console.SetOut(lento);
+        try
+        {
+            Assert.EndsWith(Inactividad, Assert.Throws<COMException>(llamada).Message);
+            Thread.Sleep(2000);
+        }
+        finally
+        {
+            Console.SetOut(consola);
+        }
+        return lento.ToString();
+    }
+
     static string Texto(object packet)
     {
         return Encoding.UTF8.GetString((byte[])packet);
@@ -94,6 +123,7 @@ public class KNmPrdefTests : IDisposable
         Assert.Equal(3, owner);
         Assert.Equal(DBNull.Value, k.AS_ApplyUpdates("q", new byte[] { 1 }, -1, out n, ref owner));
         Assert.Equal(0, n);
+        Assert.Equal("AS_ApplyUpdates q por ana" + Environment.NewLine, Tarde(() => k.AS_ApplyUpdates("q", delta, -1, out n, ref owner)));
     }
 
     [Fact]
@@ -155,6 +185,7 @@ public class KNmPrdefTests : IDisposable
         }
         Assert.Contains("ActualizarSalidas NM001 por ana", salida.ToString());
         Assert.Contains("AsignaEmpresa EMP01 para ana", salida.ToString());
+        Assert.Equal("EjecutarSQL insert por ana" + Environment.NewLine, Tarde(() => k.EjecutarSQL(new object[] { "insert", 7 }, out dataOut, out error)));
     }
 
     [Fact]
@@ -179,6 +210,7 @@ public class KNmPrdefTests : IDisposable
         prms = "p";
         Assert.Equal("q|c|p|", Texto(k.AS_GetRecords("q", -1, out n, 0, "c", ref prms, ref owner)));
         Reiniciar();
+        Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => k.EjecutarSQL(new object[] { "s", 7 }, out dataOut, out error)).Message);
         Assert.Equal(1, k.EjecutarSQL(new object[] { "s", 7 }, out dataOut, out error));
         Reiniciar();
         Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => k.Generic(new object[] { "a" }, out dataOut)).Message);

@@ -64,6 +64,7 @@ namespace AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Sesion(ProviderName);
+            Console.WriteLine("AS_ApplyUpdates " + ProviderName + " por " + usuario);
             // Each byte of the delta is a change; a zero byte is one the stand-in refuses.
             var d = (byte[])Delta;
             ErrorCount = d.Count(b => b == 0);
@@ -152,6 +153,7 @@ namespace AppServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Sesion();
+            Console.WriteLine("EjecutarSQL " + pDataIN[0] + " por " + usuario);
             // The first item is the statement, the rest its values; an empty statement is an error.
             pDataOUT = pDataIN.Skip(1).Select(v => (object)(empresa + ":" + v)).ToArray();
             pStError = Convert.ToString(pDataIN[0]) == "" ? "Sentencia vacía" : "";
