@@ -327,10 +327,10 @@ namespace KNmPrdefBD
                 // the cast throws, the stored value is still replaced.
                 g_data_in = p_data_in;
                 object[] args = (object[])p_data_in;
-                object[] Clean;
-                var tmp = com.ProgramLogin(args, out Clean, out p_txtError);
+                object[] DataOUT;
+                var tmp = com.ProgramLogin(args, out DataOUT, out p_txtError);
 
-                p_data_out = Clean;
+                p_data_out = DataOUT;
                 return tmp;
             }
             catch (FaultException fault)
