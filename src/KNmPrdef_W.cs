@@ -135,7 +135,7 @@ namespace KNmPrdefBD
             object[] p;
             // Any Params that is not already an object[] becomes the sole element of a new array.
             // For example, "" becomes { "" } and 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 p = (object[])Params;
             }
@@ -479,9 +479,7 @@ namespace KNmPrdefBD
             try
             {
                 object[] p = (object[])pDataIN;
-                var r = com.GenerarRMT(p);
-
-                return r;
+                return com.GenerarRMT(p);
             }
             catch (FaultException fault)
             {
